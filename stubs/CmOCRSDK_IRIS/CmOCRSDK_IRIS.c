@@ -40,7 +40,7 @@ static int pdfType;                    /* 0: 画像と文字、1: 文字だけ *
 static int pdfCount;                   /* 意味は不明のまま保持する */
 static ProgressCallBack progressCallBack;
 static volatile int cancelRequested;
-static char **barcodeInfo;             /* 前回識別したコード (上から順) */
+static struct CodeInfo *barcodeInfo;  /* 前回識別したコード (上から順) */
 static int barcodeCount;
 
 /* ---- Init ---- */
@@ -316,15 +316,15 @@ int CmOCRSDK_ConvertToFile(const char *filePath, const char *language)
 
 /* ---- Code ---- */
 
-typedef struct
+struct CodeInfo
 {
     int top;
     char *data;
-} CodeInfo;
+};
 
 static int compareTop(const void *left, const void *right)
 {
-    return ((const CodeInfo *)left)->top - ((const CodeInfo *)right)->top;
+    return ((const struct CodeInfo *)left)->top - ((const struct CodeInfo *)right)->top;
 }
 
 /* 画像の一次元バーコード、または QR コードを読み、上から順に barcodeInfo に残す。 */
@@ -332,7 +332,7 @@ static int recognizeCodes(const char *srcfilePath, int quickMark, char *strText,
 {
     for (int i = 0; i < barcodeCount; i++)
     {
-        free(barcodeInfo[i]);
+        free(barcodeInfo[i].data);
     }
     barcodeCount = 0;
     PIX *pix = srcfilePath == NULL ? NULL : pixRead(srcfilePath);
@@ -342,15 +342,9 @@ static int recognizeCodes(const char *srcfilePath, int quickMark, char *strText,
     }
     PIX *gray = pixConvertTo8(pix, 0);
     int width = pixGetWidth(gray), height = pixGetHeight(gray);
-    unsigned char *data = malloc((size_t)width * height);
-    for (int y = 0; y < height; y++)
-    {
-        l_uint32 *line = pixGetData(gray) + y * pixGetWpl(gray);
-        for (int x = 0; x < width; x++)
-        {
-            data[y * width + x] = GET_DATA_BYTE(line, x);
-        }
-    }
+    l_uint8 *data;
+    size_t dataLength;
+    pixGetRasterData(gray, &data, &dataLength);
     pixDestroy(&gray);
     pixDestroy(&pix);
 
@@ -364,34 +358,28 @@ static int recognizeCodes(const char *srcfilePath, int quickMark, char *strText,
     zbar_image_t *image = zbar_image_create();
     zbar_image_set_format(image, zbar_fourcc('Y', '8', '0', '0'));
     zbar_image_set_size(image, width, height);
-    zbar_image_set_data(image, data, (unsigned long)width * height, zbar_image_free_data);
+    zbar_image_set_data(image, data, dataLength, zbar_image_free_data);
     int found = zbar_scan_image(scanner, image);
 
-    CodeInfo *codes = calloc(found > 0 ? found : 1, sizeof(CodeInfo));
+    barcodeInfo = realloc(barcodeInfo, (found > 0 ? found : 1) * sizeof(struct CodeInfo));
     const zbar_symbol_t *symbol = zbar_image_first_symbol(image);
     for (; symbol != NULL && barcodeCount < found; symbol = zbar_symbol_next(symbol))
     {
-        codes[barcodeCount].top = height;
+        barcodeInfo[barcodeCount].top = height;
         for (unsigned i = 0; i < zbar_symbol_get_loc_size(symbol); i++)
         {
             int y = zbar_symbol_get_loc_y(symbol, i);
-            codes[barcodeCount].top = y < codes[barcodeCount].top ? y : codes[barcodeCount].top;
+            barcodeInfo[barcodeCount].top = y < barcodeInfo[barcodeCount].top ? y : barcodeInfo[barcodeCount].top;
         }
-        codes[barcodeCount++].data = strdup(zbar_symbol_get_data(symbol));
+        barcodeInfo[barcodeCount++].data = strdup(zbar_symbol_get_data(symbol));
     }
-    qsort(codes, barcodeCount, sizeof(CodeInfo), compareTop);
-    barcodeInfo = realloc(barcodeInfo, (barcodeCount + 1) * sizeof(char *));
-    for (int i = 0; i < barcodeCount; i++)
-    {
-        barcodeInfo[i] = codes[i].data;
-    }
-    free(codes);
+    qsort(barcodeInfo, barcodeCount, sizeof(struct CodeInfo), compareTop);
     zbar_image_destroy(image);
     zbar_image_scanner_destroy(scanner);
 
     if (strText != NULL && strTextLen > 0)
     {
-        snprintf(strText, strTextLen, "%s", barcodeCount > 0 ? barcodeInfo[0] : "");
+        snprintf(strText, strTextLen, "%s", barcodeCount > 0 ? barcodeInfo[0].data : "");
     }
     return CMOCR_OK;
 }
@@ -418,7 +406,7 @@ int CmOCRSDK_GetBarcodeInfo(int index, char *strText, int strTextLen)
     {
         return CMOCR_INVALID_ARGUMENT;
     }
-    snprintf(strText, strTextLen, "%s", barcodeInfo[index]);
+    snprintf(strText, strTextLen, "%s", barcodeInfo[index].data);
     return CMOCR_OK;
 }
 
