@@ -83,11 +83,11 @@ namespace SoltaRix.Helpers.CmOCR
         /// <param name="desfilePath">出力画像のパス</param>
         /// <param name="language">言語</param>
         /// <returns></returns>
-        [System.Runtime.InteropServices.DllImport(@"\CmOCRSDK_IRIS.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+        [System.Runtime.InteropServices.DllImport("rg\\CmOCRSDK_IRIS.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern int CmOCRSDK_DetectOrientation(string srcfilePath, string desfilePath, string language);
 
 
-        [System.Runtime.InteropServices.DllImport(@"\CmOCRSDK_IRIS.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+        [System.Runtime.InteropServices.DllImport("rg\\CmOCRSDK_IRIS.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern int CmOCRSDK_IsProgressBarAvailabel(ref bool availabel);
 
         /// <summary>
