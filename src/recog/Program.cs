@@ -15,8 +15,8 @@ namespace recog
             Form1 f = new Form1();
             if (args.Count() > 1)
             {
-                f.srcPath = args[0].ToString();
-                f.dstPath = args[1].ToString();
+                f.srcPath = args[0];
+                f.dstPath = args[1];
             }
             Application.Run(f);
         }
