@@ -187,9 +187,9 @@ namespace SoltaRix.Helpers.CmOCR
         /// <returns></returns>
         public static List<string> BarCodeRecognize(string src)
         {
-            string indexLanguage = new string('\0', 256);
-            StringBuilder str = new StringBuilder(indexLanguage);
-            int result = CmOCRSDKHelper.CmOCRSDK_RecBarcode(0, src, str, 256);
+            string barCode = new string('\0', 256);
+            StringBuilder strBarCodeText = new StringBuilder(barCode);
+            int result = CmOCRSDKHelper.CmOCRSDK_RecBarcode(0, src, strBarCodeText, 256);
             List<string> results = new List<string>();
             int count = CmOCRSDKHelper.CmOCRSDK_GetBarcodeInfoCount();
             for (int i = 0; i < count; i++)
