@@ -106,7 +106,7 @@ namespace SoltaRix.Helpers.CmOCR
         public static bool DetectOrientation(string src,string dst,string languageName)
         {
             int result=CmOCRSDKHelper.CmOCRSDK_DetectOrientation(src, dst, languageName);
-            return result <= 0 ? true : false;
+            return result <= 0;
         }
         #endregion
 
@@ -141,7 +141,7 @@ namespace SoltaRix.Helpers.CmOCR
             {
                 Thread.Sleep(500);
             }
-            return result <= 0 ? true : false;
+            return result <= 0;
         }
         #endregion
         
@@ -250,7 +250,7 @@ namespace SoltaRix.Helpers.CmOCR
         public static bool StopProcess()
         {
             int result = CmOCRSDKHelper.CmOCRSDK_CancelProcess();
-            return result <= 0 ? true : false;
+            return result <= 0;
         }
         #endregion
     }
